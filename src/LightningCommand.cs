@@ -674,7 +674,7 @@ namespace LightningCommand
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null, null);
             //Targeting Sight
-            spriteBatch.Draw(art.textures["targetingSight"], pos_targeting - new Vector2(256, 128));
+            spriteBatch.Draw(art.textures["targetingSight"], pos_targeting - new Vector2(256, 128), Color.White);
 
             spriteBatch.End();
 

@@ -3,7 +3,6 @@
  * B, and an end cap at each end turned to face outward.
  */
 using System;
-using LightningCommand.Artwork;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
