@@ -235,6 +235,8 @@ namespace LightningCommand
 
                     for (int j = 0; j < buildingsActive.Count; j++)
                         buildingsActive[j] = true;
+                    gunActive = true;
+                    Ammo = 500;
 
                     Level = 0;
                     Score = 0;
