@@ -238,8 +238,14 @@ namespace LightningCommand
                     gunActive = true;
                     Ammo = 500;
 
-                    Level = 0;
+                    Level = 1;
                     Score = 0;
+
+                    coroutine = null;
+                    IsScoringLevel = false;
+                    IsStartingNextLevel = false;
+                    AmmoScore = 0;
+                    CityScore = 0;
 
                     explosionEngine.Clear();
                     metorites.Clear();
@@ -264,7 +270,7 @@ namespace LightningCommand
                 }
                 if (gameState.isSoundActivate)
                 {
-                    soundFX[4].Play();
+                    soundFX[1].Play();
                     gameState.isSoundActivate = false;
                 }
                 if (gameState.isSoundHowle)

@@ -82,18 +82,35 @@ namespace LightningCommand.Tests
 
             Assert.Equal(eGameState.play, game.State.state);
             Assert.Equal(0, game.Get<int>("Score"));
-            Assert.Equal(0, game.Get<int>("Level"));
+            Assert.Equal(1, game.Get<int>("Level"));
             Assert.True(game.Get<bool>("gunActive"));
             Assert.Equal(500f, game.Get<float>("Ammo"));
             Assert.DoesNotContain(false, game.Get<List<bool>>("buildingsActive"));
             List<Meteorite> meteorites = game.Get<List<Meteorite>>("metorites");
-            Assert.Equal(3, meteorites.Count);
-            Assert.Equal(3, game.Get<int>("MetoritesToClear"));
+            Assert.Equal(4, meteorites.Count);
+            Assert.Equal(4, game.Get<int>("MetoritesToClear"));
 
             float startY = meteorites[0].Position.Y;
             game.Frame(times: 60);
             Assert.InRange(meteorites[0].Position.Y - startY, 10, 41);
             Assert.NotEmpty(GameDriver.Get<Engine>(meteorites[0], "particleEngine").particles);
+
+            // PLAY during the bonus tally drops the old game's tally.
+            foreach (Meteorite m in meteorites)
+            {
+                m.Position = new Vector2(300, 200);
+                m.Velocity = Vector2.Zero;
+            }
+            game.Frame(mouse: Sight, left: true, times: 30);
+            Assert.True(game.Get<bool>("IsScoringLevel"));
+            game.Press(Keys.Escape);
+            game.Press(Keys.Enter);
+            game.Frame(times: 600);
+
+            Assert.Equal(1, game.Get<int>("Level"));
+            Assert.Equal(0, game.Get<int>("Score"));
+            Assert.False(game.Get<bool>("IsScoringLevel"));
+            Assert.False(game.Get<bool>("IsStartingNextLevel"));
         }
 
         [Fact]
@@ -126,7 +143,7 @@ namespace LightningCommand.Tests
 
             Assert.True(m.IsKilled);
             Assert.Equal(25, game.Get<int>("Score"));
-            Assert.Equal(2, game.Get<int>("MetoritesToClear"));
+            Assert.Equal(3, game.Get<int>("MetoritesToClear"));
         }
 
         [Fact]
@@ -141,7 +158,7 @@ namespace LightningCommand.Tests
             Assert.False(game.Get<bool>("gunActive"));
             Assert.Equal(new[] { true, true, true, true, false, true }, game.Get<List<bool>>("buildingsActive"));
             Assert.Equal(2, game.Get<List<Engine>>("explosionEngine").Count);
-            Assert.Equal(1, game.Get<int>("MetoritesToClear"));
+            Assert.Equal(2, game.Get<int>("MetoritesToClear"));
 
             game.Frame(mouse: Sight, left: true);
             Assert.Empty(game.Get<List<WeaponFlash>>("weaponFlashes"));
@@ -163,11 +180,11 @@ namespace LightningCommand.Tests
 
             game.Frame(times: 30);
             Assert.True(game.Get<bool>("IsScoringLevel"));
-            for (int frame = 0; frame < 600 && game.Get<int>("Level") == 0; frame++)
+            for (int frame = 0; frame < 600 && game.Get<int>("Level") == 1; frame++)
                 game.Frame();
 
-            Assert.Equal(1, game.Get<int>("Level"));
-            Assert.Equal(75 + 2 * 25 + 5 * 100, game.Get<int>("Score"));
+            Assert.Equal(2, game.Get<int>("Level"));
+            Assert.Equal(100 + 2 * 25 + 5 * 100, game.Get<int>("Score"));
             Assert.Equal(500f, game.Get<float>("Ammo"));
             Assert.True(game.Get<bool>("gunActive"));
             Assert.Equal(4, game.Get<List<Meteorite>>("metorites").Count);
@@ -181,7 +198,7 @@ namespace LightningCommand.Tests
             List<bool> cities = game.Get<List<bool>>("buildingsActive");
             for (int i = 0; i < 5; i++)
                 cities[i] = false;
-            game.Get<List<Meteorite>>("metorites").RemoveRange(1, 2);
+            game.Get<List<Meteorite>>("metorites").RemoveRange(1, 3);
             game.Set("MetoritesToClear", 1);
             game.Set("Score", 500);
             Falling(game, 0, 6);
