@@ -143,7 +143,7 @@ namespace LightningCommand
                         isSelectDown = false;
                         isSoundClick = true;
                     }
-                    if ((int)menuItem == (int)eMenuItem.begin) 
+                    if (menuItem == eMenuItem.begin) 
                     {
                         menuItem = eMenuItem.quit;
                     }

@@ -58,7 +58,7 @@ namespace LightningCommand.Graphics
         {
             Vector2 origin = new Vector2(art.textures["explosion"].Width / 2f, art.textures["explosion"].Height / 2f);
             Rectangle sourceRectangle = new Rectangle(0, 0, art.textures["explosion"].Width, art.textures["explosion"].Height);
-            spriteBatch.Draw(art.textures["explosion"], Position, new Rectangle?(sourceRectangle), color, 0.0f, origin, Scale, SpriteEffects.None, 0f);
+            spriteBatch.Draw(art.textures["explosion"], Position, sourceRectangle, color, 0.0f, origin, Scale, SpriteEffects.None, 0f);
         }
     }
 }

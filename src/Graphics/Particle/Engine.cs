@@ -136,9 +136,9 @@ namespace LightningCommand.Graphics.Particle
                         // the falling speed at 0.6.
                         particles[i].Velocity = particles[i].Velocity + new Vector2(0f, 0.035f);
                         particles[i].Velocity = particles[i].Velocity * new Vector2(0.98f, 1f);
-                        if (particles[i].Velocity.Y > ((float)0.6))
+                        if (particles[i].Velocity.Y > 0.6f)
                         {
-                            particles[i].Velocity = new Vector2(particles[i].Velocity.X, (float)0.6);
+                            particles[i].Velocity = new Vector2(particles[i].Velocity.X, 0.6f);
                         }
                         break;
                 }

@@ -56,7 +56,7 @@ namespace LightningCommand.Graphics.Particle
             // Integer division puts the origin half a pixel off centre for textures with odd width
             // or height.
             Vector2 origin = new Vector2(Texture.Width / 2, Texture.Height / 2);
-            spriteBatch.Draw(Texture, Position, new Rectangle?(sourceRectangle), Tint, Angle, origin, Size, SpriteEffects.None, 0f);
+            spriteBatch.Draw(Texture, Position, sourceRectangle, Tint, Angle, origin, Size, SpriteEffects.None, 0f);
         }
     }
 }
