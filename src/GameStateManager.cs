@@ -68,7 +68,7 @@ namespace LightningCommand
         /// </summary>
         private bool isSelectUp;
         private bool isSelectDown;
-        private bool isSelect;
+        private bool isEscape;
         private bool isClicked;
 
         public GameStateManager()
@@ -85,14 +85,14 @@ namespace LightningCommand
                 case eGameState.play:
                     // The move to the menu happens on the frame Escape is let go, not while it is
                     // held.
-                    if (input.escape && !isSelect)
+                    if (input.escape && !isEscape)
                     {
-                        isSelect = true;
+                        isEscape = true;
                     }
-                    if (!input.escape && isSelect) 
+                    if (!input.escape && isEscape) 
                     {
                         state = eGameState.menu;
-                        isSelect = false;
+                        isEscape = false;
                     }
                     // The pause case shares isClicked with this one, so each press-and-release of
                     // the right button gives exactly one toggle between play and pause.

@@ -50,8 +50,8 @@ namespace LightningCommand.Graphics
 
             // The shade is timer / 4: 4 gives white, 2 gives mid grey 0.5, and values near 0 give
             // black.
-            float radius = timer / 4;
-            color = new Color(radius, radius, radius);
+            float shade = timer / 4;
+            color = new Color(shade, shade, shade);
         }
 
         public void Draw(SpriteBatch spriteBatch, ref ArtManager art)

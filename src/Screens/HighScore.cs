@@ -50,22 +50,22 @@ namespace LightningCommand.Screens
             FileStream inFile = new FileStream("highScores.txt", FileMode.OpenOrCreate, FileAccess.Read);
             using (StreamReader reader = new StreamReader(inFile, Encoding.UTF8))
             {
-                string scorePair;
-                scorePair = reader.ReadLine();
-                if (scorePair != null)
+                string line;
+                line = reader.ReadLine();
+                if (line != null)
                 {
-                    names.Add(scorePair);
+                    names.Add(line);
                     // Names are read up to the blank separator line that WriteScores writes; the
                     // remaining lines are read as scores.
-                    while((scorePair = reader.ReadLine()) != "")
+                    while((line = reader.ReadLine()) != "")
                     {
-                        names.Add(scorePair);
+                        names.Add(line);
                     }
-                    while ((scorePair = reader.ReadLine()) != null)
+                    while ((line = reader.ReadLine()) != null)
                     {
                         // A score line that is not a whole number makes Convert.ToInt32 throw
                         // FormatException.
-                        scores.Add(Convert.ToInt32(scorePair));
+                        scores.Add(Convert.ToInt32(line));
                     }
                 }
             }

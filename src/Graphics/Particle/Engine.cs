@@ -66,12 +66,12 @@ namespace LightningCommand.Graphics.Particle
             float angularVelocity = 0.1f * (float)(random.NextDouble() * 2 - 1);
             // Green is clamped to 0.7, with red 1 and blue 0.1, so colours range from red toward
             // orange.
-            float color_0 = (float)random.NextDouble();
-            if (color_0 > 0.7f)
+            float green = (float)random.NextDouble();
+            if (green > 0.7f)
             {
-                color_0 = 0.7f;
+                green = 0.7f;
             }
-            Color color = new Color(1f, color_0, 0.1f);
+            Color color = new Color(1f, green, 0.1f);
             float size = 1f;
             int ttl = 240;
             return new Particle(texture, position, velocity, angle, angularVelocity, color, size, ttl);
