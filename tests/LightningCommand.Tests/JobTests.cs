@@ -1,5 +1,5 @@
 /*
- * One test a job of the game (J1-J14), each played through the real game by GameDriver.
+ * One test a job of the game, each played through the real game by GameDriver.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -38,7 +38,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J01_StartOpensTheWindowOnTheMenu()
+        public void StartOpensTheWindowOnTheMenu()
         {
             using GameDriver game = new GameDriver();
             game.Game.RunOneFrame();
@@ -53,7 +53,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J02_MenuMovesOnReleaseAndWraps()
+        public void MenuMovesOnReleaseAndWraps()
         {
             using GameDriver game = new GameDriver();
             game.Frame(new[] { Keys.Down }, times: 5);
@@ -69,7 +69,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J03_PlayResetsAndStartsAWave()
+        public void PlayResetsAndStartsAWave()
         {
             using GameDriver game = new GameDriver();
             game.Set("Score", 300);
@@ -114,7 +114,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J04_HoldingTheButtonFiresAndChargesAFlash()
+        public void HoldingTheButtonFiresAndChargesAFlash()
         {
             using GameDriver game = NewGame();
             game.Frame(mouse: Sight, left: true, times: 30);
@@ -132,7 +132,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J05_AFlashKillsAMeteorite()
+        public void AFlashKillsAMeteorite()
         {
             using GameDriver game = NewGame();
             Meteorite m = game.Get<List<Meteorite>>("metorites")[0];
@@ -147,7 +147,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J06_ImpactDestroysTheTargetCityOrTheGun()
+        public void ImpactDestroysTheTargetCityOrTheGun()
         {
             using GameDriver game = NewGame();
             Meteorite m = Falling(game, 0, 3);
@@ -165,7 +165,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J07_ClearingAWaveScoresTheBonusAndStartsTheNext()
+        public void ClearingAWaveScoresTheBonusAndStartsTheNext()
         {
             using GameDriver game = NewGame();
             game.Set("Ammo", 40f);
@@ -192,7 +192,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J08_LosingTheLastCityEndsOnTheHighScoreTable()
+        public void LosingTheLastCityEndsOnTheHighScoreTable()
         {
             using GameDriver game = NewGame("AAA\nBBB\n\n900\n100\n");
             List<bool> cities = game.Get<List<bool>>("buildingsActive");
@@ -215,7 +215,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J09_InitialsAreStoredAndReadBack()
+        public void InitialsAreStoredAndReadBack()
         {
             using GameDriver game = new GameDriver("AAA\n\n900\n");
             game.Get<HighScore>("highScoreScreen").SortNewEntry(1000);
@@ -234,7 +234,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J10_HighScoreShowsTheTableAndEscapeReturns()
+        public void HighScoreShowsTheTableAndEscapeReturns()
         {
             using GameDriver game = new GameDriver("AAA\nBBB\n\n900\n100\n");
             game.Press(Keys.Down);
@@ -247,7 +247,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J11_ControlsScreenAndEscapeReturns()
+        public void ControlsScreenAndEscapeReturns()
         {
             using GameDriver game = new GameDriver();
             game.Press(Keys.Down);
@@ -260,7 +260,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J12_RightClickPausesAndResumes()
+        public void RightClickPausesAndResumes()
         {
             using GameDriver game = NewGame();
             Meteorite m = game.Get<List<Meteorite>>("metorites")[0];
@@ -280,7 +280,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J13_EscapeInPlayReturnsToTheMenuOnRelease()
+        public void EscapeInPlayReturnsToTheMenuOnRelease()
         {
             using GameDriver game = NewGame();
             game.Frame(new[] { Keys.Escape });
@@ -290,7 +290,7 @@ namespace LightningCommand.Tests
         }
 
         [Fact]
-        public void J14_QuitWritesTheScoresAndCloses()
+        public void QuitWritesTheScoresAndCloses()
         {
             using GameDriver game = new GameDriver("AAA\n\n900\n");
             game.Get<HighScore>("highScoreScreen").SortNewEntry(50);
